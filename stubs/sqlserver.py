@@ -39,7 +39,7 @@ def error(number, message):
 
 def like(pattern, name):
     regex = "".join(".*" if c == "%" else "." if c == "_" else re.escape(c) for c in pattern)
-    return re.fullmatch(regex, name, re.IGNORECASE | re.DOTALL) is not None
+    return re.fullmatch(regex, name, re.IGNORECASE) is not None
 
 
 class Connection(socketserver.BaseRequestHandler):
