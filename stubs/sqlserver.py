@@ -8,7 +8,6 @@ Usage: python3 stubs/sqlserver.py DATA_FOLDER PORT USER PASSWORD
 """
 import os
 import re
-import socket
 import socketserver
 import struct
 import sys
