@@ -52,13 +52,11 @@ namespace ExecuteSPs
             try
             {
                 txtBrowseFilePath.Text = AppDomain.CurrentDomain.BaseDirectory + "\\All Old & New SP\\";
-                DataSet DToDb = new DataSet();
-                DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name asc");
+                DataSet DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name asc");
                 if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
                 {
                     lblDBFrom.Text = "DataBase From :- " + DToDb.Tables[0].Rows[0][0];
                 }
-                DToDb = new DataSet();
                 DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
                 if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
                 {
@@ -157,8 +155,7 @@ namespace ExecuteSPs
                 Cursor.Current = Cursors.WaitCursor;
 
                 #region Get Connectionstring
-                DataSet DToDb = new DataSet();
-                DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
+                DataSet DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
                 if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
                 {
                     foreach (DataRow item in DToDb.Tables[0].Rows)
@@ -262,15 +259,13 @@ namespace ExecuteSPs
         {
             try
             {
-                DataSet ExecutedDs = new DataSet();
                 int errFileCount = 0;
                 string[] filePaths = Directory.GetFiles(FileName1);
                 foreach (string s in filePaths)
                 {
                     if (File.Exists(s))
                     {
-                        FileInfo file = new FileInfo(s);
-                        string script = File.ReadAllText(file.ToString(), Encoding.Default);
+                        string script = File.ReadAllText(s, Encoding.Default);
                         string[] sqls = Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
                         foreach (var sql in sqls)
                         {
@@ -278,7 +273,7 @@ namespace ExecuteSPs
                                 continue;
                             try
                             {
-                                ExecutedDs = GetDataSetWithConnectionString(sql, NewSqlConnectionstring);
+                                GetDataSetWithConnectionString(sql, NewSqlConnectionstring);
                             }
                             catch (Exception ex)
                             {
