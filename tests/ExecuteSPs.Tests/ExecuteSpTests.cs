@@ -90,8 +90,8 @@ namespace ExecuteSPs.Tests
 
             using (ExecuteSp oForm = new ExecuteSp())
             {
-                string sPCQuery = "server=" + ExecuteSp.ServerName + "; database=Vidyalaya2024; UID=" + ExecuteSp.DBUserName + "; Password=" + ExecuteSp.DBPassword + "; Max Pool Size=150;";
-                oForm.ExecutePatchScript(sFolder, sPCQuery);
+                string sDBConnStr = "server=" + ExecuteSp.ServerName + "; database=Vidyalaya2024; UID=" + ExecuteSp.DBUserName + "; Password=" + ExecuteSp.DBPassword + "; Max Pool Size=150;";
+                oForm.ExecutePatchScript(sFolder, sDBConnStr);
             }
 
             string[] sBatches = File.ReadAllText(Path.Combine(oStandIn.DataFolder, "Vidyalaya2024.sql"))

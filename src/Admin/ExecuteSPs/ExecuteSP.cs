@@ -52,15 +52,15 @@ namespace ExecuteSPs
             try
             {
                 txtBrowseFilePath.Text = AppDomain.CurrentDomain.BaseDirectory + "\\All Old & New SP\\";
-                DataSet DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name asc");
-                if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
+                DataSet DsDataBases = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name asc");
+                if (DsDataBases != null && DsDataBases.Tables[0].Rows.Count > 0)
                 {
-                    lblDBFrom.Text = "DataBase From :- " + DToDb.Tables[0].Rows[0][0];
+                    lblDBFrom.Text = "DataBase From :- " + DsDataBases.Tables[0].Rows[0][0];
                 }
-                DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
-                if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
+                DsDataBases = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
+                if (DsDataBases != null && DsDataBases.Tables[0].Rows.Count > 0)
                 {
-                    lblDBTo.Text = "DataBase To :- " + DToDb.Tables[0].Rows[0][0];
+                    lblDBTo.Text = "DataBase To :- " + DsDataBases.Tables[0].Rows[0][0];
                 }
             }
             catch (Exception oEx)
@@ -155,15 +155,15 @@ namespace ExecuteSPs
                 Cursor.Current = Cursors.WaitCursor;
 
                 #region Get Connectionstring
-                DataSet DToDb = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
-                if (DToDb != null && DToDb.Tables[0].Rows.Count > 0)
+                DataSet DsDataBases = GetDataSet("SELECT * FROM Sys.SYSDATABASES where name like 'Vidyalaya%' Order By Name desc");
+                if (DsDataBases != null && DsDataBases.Tables[0].Rows.Count > 0)
                 {
-                    foreach (DataRow item in DToDb.Tables[0].Rows)
+                    foreach (DataRow item in DsDataBases.Tables[0].Rows)
                     {
                         try
                         {
-                            string sPCQuery = "server=" + ServerName + "; database=" + item[0] + "; UID=" + DBUserName + "; Password=" + DBPassword + "; Max Pool Size=150;";
-                            ExecutePatchScript(txtBrowseFilePath.Text.Trim(), sPCQuery);
+                            string sDBConnStr = "server=" + ServerName + "; database=" + item[0] + "; UID=" + DBUserName + "; Password=" + DBPassword + "; Max Pool Size=150;";
+                            ExecutePatchScript(txtBrowseFilePath.Text.Trim(), sDBConnStr);
                         }
                         catch (Exception vEx)
                         {
@@ -255,12 +255,12 @@ namespace ExecuteSPs
                 MessageBox.Show(ex.Message);
             }
         }
-        public int ExecutePatchScript(string FileName1, string NewSqlConnectionstring)
+        public int ExecutePatchScript(string FolderPath, string NewSqlConnectionstring)
         {
             try
             {
                 int errFileCount = 0;
-                string[] filePaths = Directory.GetFiles(FileName1);
+                string[] filePaths = Directory.GetFiles(FolderPath);
                 foreach (string s in filePaths)
                 {
                     if (File.Exists(s))
